@@ -1,0 +1,34 @@
+using System;
+using System.Web;
+using System.Web.Mvc;
+using DomainModel.Entities;
+using DomainModel.Abstract;
+
+namespace WebUI.Controllers
+{
+    public class HomeController : Controller
+    {
+        private IConfigurationsRepository _configurationsRepository;
+
+        public HomeController(IConfigurationsRepository configurationsRepository)
+        {
+            _configurationsRepository = configurationsRepository;                                           
+        }
+
+        //
+        // GET: /Home/
+
+        public ActionResult Index()
+        {
+            return View();
+        }
+
+        //
+        // GET: /Footerview/
+        public ActionResult FooterView()
+        {
+            return PartialView("FooterView", _configurationsRepository["Counter"]);
+        }     
+
+    }
+}

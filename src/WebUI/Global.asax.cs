@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+using System.Web;
+using System.Web.Security;
+using System.Web.SessionState;
+using System.Web.Mvc;
+using System.Web.Routing;
+using Castle.Windsor;
+using Castle.Windsor.Configuration.Interpreters;
+using Castle.Core;
+using Castle.Core.Resource;
+using System.Reflection;
+
+using DomainModel;
+using Castle.Windsor.Configuration;
+using System.Timers;
+
+namespace WebUI
+{
+    public class WindsorControllerFactory : DefaultControllerFactory
+    {
+        public WindsorControllerFactory()
+        {
+            // Create container
+            container = new WindsorContainer(new XmlInterpreter(new ConfigResource("castle")));
+
+            // Register every controller type so that factory can pick it up
+            var components = from t in Assembly.GetExecutingAssembly().GetTypes()
+                             where typeof(IController).IsAssignableFrom(t)
+                             select t;
+            components.ToList().ForEach(t => container.AddComponentLifeStyle(t.FullName, t, LifestyleType.Transient));
+
+        }
+
+        protected override IController GetControllerInstance(Type controllerType)
+        {
+            return (IController)container.Resolve(controllerType);
+        }
+
+        private WindsorContainer container;
+    }
+}
