@@ -8,7 +8,6 @@ using Castle.MicroKernel.SubSystems.Configuration;
 
 using DomainModel.Abstract;
 using DomainModel.Concrete;
-using WebUI.Components;
 using WebUI.Models;
 using System.Configuration;
 

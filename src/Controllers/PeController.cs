@@ -20,27 +20,20 @@ namespace WebUI.Controllers
     public partial class PeController : Controller
     {
 
-        [Authorize(Roles = "Administrators,Police")]
-
-        public ViewResult List(int? year, string org, string level, string name, string sex, int? ageFrom, int? ageTo)
-        {
-            return View(GetListData(year, org, level, name, sex, ageFrom, ageTo));
-        }
-
         private IEnumerable<PeResult> GetListData(int? year, string org, string level, string name, string sex, int? ageFrom, int? ageTo)
         {
-            var profile = AttributeBasedWindsorCallContext.ProfilesRepository.Read(AttributeBasedWindsorCallContext.IdentityRepository.WindowsIdentity.Name);
+            var profile = _userProfilesRepository.GetProfile(HttpContext.User.Identity.Name);
             if (User.IsInRole("Administrators"))
             {
                 var organizations = profile.Authorities.Where(a => a.Name == "健康档案管理" && !a.DepartmentId.HasValue).Select(a => a.Department.Name).ToList();
-                return AttributeBasedWindsorCallContext.PeResultsRepository.Results.Where(x => organizations.Any(a => a == x.Organization))
+                return _peResultRepository.Items.Where(x => organizations.Any(a => a == x.Organization))
                     .Where(x => organizations.Any(a => a == x.Organization))
                     .Where(x => (!year.HasValue || x.Year == year) && (org == null || x.Organization == org) && (level == null || x.Level == level) && (name == null || x.Name.Contains(name)) && (sex == null || x.Sex == sex) && (!ageFrom.HasValue || x.Age >= ageFrom) && (!ageTo.HasValue || x.Age <= ageTo));
             }
             else
             {
                 var organizations = profile.Authorities.Where(a => a.Name == "健康档案管理" && a.DepartmentId.HasValue).Select(a => a.Department.Name).ToList();
-                return AttributeBasedWindsorCallContext.PeResultsRepository.Results.Where(x => organizations.Any(a => a == x.Organization))
+                return _peResultRepository.Items.Where(x => organizations.Any(a => a == x.Organization))
                                     .Where(x => organizations.Any(a => a == x.Organization))
                                     .Where(x => (!year.HasValue || x.Year == year) && (org == null || x.Organization == org) && (level == null || x.Level == level) && (name == null || x.Name.Contains(name)) && (sex == null || x.Sex == sex) && (!ageFrom.HasValue || x.Age >= ageFrom) && (!ageTo.HasValue || x.Age <= ageTo));
             }
@@ -50,7 +43,7 @@ namespace WebUI.Controllers
         public PartialViewResult CollectiveView(int? year, string organization)
         {
 
-            return PartialView(AttributeBasedWindsorCallContext.PeCollectiveResultsRepository.Results.Where(x => (!year.HasValue || x.Year == year) && (organization == null || x.Organization == organization)));
+            return PartialView(_peCollectiveResultRepository.Items.Where(x => (!year.HasValue || x.Year == year) && (organization == null || x.Organization == organization)));
         }
 
         [Authorize(Roles = "Administrators,Police")]
@@ -71,7 +64,8 @@ namespace WebUI.Controllers
                     {
                         int start = 1;
                         start += 2;
-                        var dt = GetListData(year, org, level, name, sex, ageFrom, ageTo);
+                        int count;
+                        var dt = SearchRecords(null, null, null, year, org, level, name, sex, ageFrom, ageTo, _authoritiesRepository.GetUserAuthorities(HttpContext.User.Identity.Name), out count);
 
                         worksheet.Cells[start, 1].Value = "编号";
                         worksheet.Cells[start, 2].Value = "姓名";
@@ -187,7 +181,7 @@ namespace WebUI.Controllers
                     {
                         int start = 1;
                         start += 2;
-                        var dt = AttributeBasedWindsorCallContext.PeCollectiveResultsRepository.Results.Where(x => (!year.HasValue || x.Year == year) && (organization == null || x.Organization == organization));
+                        var dt = _peCollectiveResultRepository.Items.Where(x => (!year.HasValue || x.Year == year) && (organization == null || x.Organization == organization));
 
                         worksheet.Cells[start, 1].Value = "单位";
                         worksheet.Cells[start, 2].Value = "机关";

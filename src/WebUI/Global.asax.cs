@@ -14,6 +14,7 @@ using System.Reflection;
 using DomainModel;
 using Castle.Windsor.Configuration;
 using System.Timers;
+using Castle.MicroKernel.Registration;
 
 namespace WebUI
 {
@@ -28,11 +29,11 @@ namespace WebUI
             var components = from t in Assembly.GetExecutingAssembly().GetTypes()
                              where typeof(IController).IsAssignableFrom(t)
                              select t;
-            components.ToList().ForEach(t => container.AddComponentLifeStyle(t.FullName, t, LifestyleType.Transient));
+            components.ToList().ForEach(t => container.Register(Component.For(t).Named(t.FullName).LifestyleTransient()));
 
         }
 
-        protected override IController GetControllerInstance(Type controllerType)
+        protected override IController GetControllerInstance(RequestContext requestContext, Type controllerType)
         {
             return (IController)container.Resolve(controllerType);
         }

@@ -199,7 +199,7 @@ namespace WebUI.Controllers
                     ModelState.Add(state);
                 }
             }
-            ViewData["CategoryId"] = new SelectList(GetDropDownList(_articlesRepository.Categories.Where(c => c.State == Status.Available), null), "Id", "Name");
+            ViewData["CategoryId"] = new SelectList(GetDropDownList(_articlesRepository.Categories.Where(c => c.State == ArticleCategoryState.Normal), null), "Id", "Name");
             return View();
         }
         /// <summary>
@@ -428,7 +428,7 @@ namespace WebUI.Controllers
         /// <returns>视图结果</returns>
         public ActionResult HotArticlesView(int count)
         {
-            List<ArticleCategory> hotCategories = _articlesRepository.Categories.Where(c => c.IsHot == true && c.State == Status.Available).OrderBy(c => c.HomeOrder).ToList();
+            List<ArticleCategory> hotCategories = _articlesRepository.Categories.Where(c => c.IsHot == true && c.State == ArticleCategoryState.Normal).OrderBy(c => c.HomeOrder).ToList();
             List<KeyValuePair<ArticleCategory, IEnumerable<Article>>> articleList = new List<KeyValuePair<ArticleCategory, IEnumerable<Article>>>();
             Dictionary<int, int> articleCount = new Dictionary<int, int>();
             foreach (ArticleCategory category in hotCategories)
@@ -472,7 +472,7 @@ namespace WebUI.Controllers
             IQueryable<Article> articles = _articlesRepository.Articles;
             if ((categoryId > 0))
             {
-                articles = articles.Where(a => a.CategoryId == categoryId || a.Category.Parent.Id == categoryId);
+                articles = articles.Where(a => a.CategoryId == categoryId || a.Category.ParentId == categoryId);
             }
             if (!string.IsNullOrEmpty(keyword))
             {

@@ -5,6 +5,7 @@ using System.Web.Mvc;
 using System.Web.UI;
 using System.Web.Routing;
 using DomainModel.Entities;
+using DomainModel;
 using DomainModel.Abstract;
 
 
@@ -16,17 +17,19 @@ namespace WebUI.Controllers
         private IPeResultRepository _peResultRepository;
         private IPeResultDetailRepository _peResultDetailRepository;
         private IUserProfilesRepository _userProfilesRepository;
+        private IPeCollectiveResultRepository _peCollectiveResultRepository;
 
 		//fields
 		private int _pageSize = 20;
 
 		//constructor
-        public PeController(IAuthoritiesRepository authoritiesRepository, IPeResultRepository peResultRepository, IPeResultDetailRepository peResultDetailRepository, IUserProfilesRepository userProfilesRepository)
+        public PeController(IAuthoritiesRepository authoritiesRepository, IPeResultRepository peResultRepository, IPeResultDetailRepository peResultDetailRepository, IUserProfilesRepository userProfilesRepository, IPeCollectiveResultRepository peCollectiveResultRepository)
         {
             _authoritiesRepository = authoritiesRepository;
             _peResultRepository = peResultRepository;
             _peResultDetailRepository = peResultDetailRepository;
             _userProfilesRepository = userProfilesRepository;
+            _peCollectiveResultRepository = peCollectiveResultRepository;
         }
 
 		// GET: /Pe/List
@@ -78,6 +81,41 @@ namespace WebUI.Controllers
             ViewData["RouteValues"] = new RouteValueDictionary(new { year = year });
 
             return View(peResults.ToList());
+        }
+
+        /// <summary>
+        /// 查询体检结果：authorities 为 null 时只查本人的结果，否则按健康档案管理权限限定单位
+        /// </summary>
+        private IQueryable<PeResult> SearchRecords(int? page, string sortColumn, string sortDirection, int? year, string org, string level, string name, string sex, int? ageFrom, int? ageTo, IEnumerable<Authority> authorities, out int count)
+        {
+            var items = _peResultRepository.Items;
+            if (authorities != null)
+            {
+                if (authorities.Count(x => x.Name == "健康档案管理" && x.DepartmentId == null) == 0)
+                {
+                    var organizations = authorities.Where(a => a.Name == "健康档案管理" && a.Department != null).Select(a => a.Department.Name).ToList();
+                    items = items.Where(x => organizations.Contains(x.Organization));
+                }
+            }
+            else
+            {
+                var profile = _userProfilesRepository.GetProfile(HttpContext.User.Identity.Name);
+                var ownName = profile == null ? null : profile.Name;
+                items = items.Where(x => ownName != null && x.Name == ownName);
+            }
+
+            items = items.Where(x => (!year.HasValue || x.Year == year) && (org == null || x.Organization == org) && (level == null || x.Level == level) && (name == null || x.Name.Contains(name)) && (sex == null || x.Sex == sex) && (!ageFrom.HasValue || x.Age >= ageFrom) && (!ageTo.HasValue || x.Age <= ageTo));
+            if (!string.IsNullOrEmpty(sortColumn) && !string.IsNullOrEmpty(sortDirection))
+            {
+                items = items.OrderBy(sortColumn, sortDirection);
+            }
+
+            count = items.Count();
+            if (page != null)
+            {
+                items = items.Skip(((int)page - 1) * _pageSize).Take(_pageSize);
+            }
+            return items;
         }
 	}
 }
