@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Specialized;
+using System.Configuration;
+using System.IO;
+using System.Security.Principal;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+using MySqlConnector;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace WebUI.Tests
+{
+    /// <summary>
+    /// 测试基类：每个测试前清空测试数据库(PoliceHealthTest)
+    /// </summary>
+    public abstract class TestBase
+    {
+        protected static readonly string ConnectionString = ConfigurationManager.ConnectionStrings["PoliceHealth"].ConnectionString;
+
+        protected TestBase()
+        {
+            foreach (var table in new[] { "Article", "ArticleCategory", "ArticleTag", "Question", "Answer", "QuestionCategory", "Department", "Authority",
+                "UserAuthority", "Position", "UserProfile", "Link", "Resource", "Keyword", "Configuration", "PhysicalExaminationItem",
+                "PhysicalExaminationItemOption", "PhysicalExaminationRecord", "PhysicalExaminationDetail", "PeResult", "PeResultDetail",
+                "PeCollectiveResult", "Users", "UsersInRoles" })
+                Sql("DELETE FROM `" + table + "`");
+            Sql("INSERT INTO Configuration (`Key`, Value) VALUES ('Counter', '0')");
+        }
+
+        protected static object Sql(string sql, params object[] args)
+        {
+            using (var connection = new MySqlConnection(ConnectionString))
+            using (var command = new MySqlCommand(sql, connection))
+            {
+                connection.Open();
+                for (int i = 0; i < args.Length; i++)
+                    command.Parameters.AddWithValue("@p" + i, args[i] ?? DBNull.Value);
+                return command.ExecuteScalar();
+            }
+        }
+
+        /// <summary>
+        /// 让控制器以 userName 的身份(及角色)处理请求
+        /// </summary>
+        protected static T SignIn<T>(T controller, string userName, params string[] roles) where T : Controller
+        {
+            var context = new FakeHttpContext(new GenericPrincipal(new GenericIdentity(userName ?? "", userName == null ? "" : "Forms"), roles));
+            var routes = new RouteCollection();
+            MvcApplication.RegisterRoutes(routes);
+            var requestContext = new RequestContext(context, new RouteData());
+            controller.ControllerContext = new ControllerContext(requestContext, controller);
+            controller.Url = new UrlHelper(requestContext, routes);
+            return controller;
+        }
+
+        protected static FakeHttpContext Context(Controller controller)
+        {
+            return (FakeHttpContext)controller.HttpContext;
+        }
+    }
+
+    public class FakeHttpContext : HttpContextBase
+    {
+        private IPrincipal _user;
+        private readonly FakeRequest _request = new FakeRequest();
+        private readonly FakeResponse _response = new FakeResponse();
+
+        public FakeHttpContext(IPrincipal user) { _user = user; }
+        public override IPrincipal User { get { return _user; } set { _user = value; } }
+        public override HttpRequestBase Request { get { return _request; } }
+        public override HttpResponseBase Response { get { return _response; } }
+        public FakeRequest FakeRequest { get { return _request; } }
+        public FakeResponse FakeResponse { get { return _response; } }
+    }
+
+    public class FakeRequest : HttpRequestBase
+    {
+        private readonly NameValueCollection _form = new NameValueCollection();
+        private readonly NameValueCollection _serverVariables = new NameValueCollection { { "SERVER_NAME", "localhost" } };
+        public string UserAgentValue = "Mozilla/5.0";
+        public override NameValueCollection Form { get { return _form; } }
+        public override NameValueCollection ServerVariables { get { return _serverVariables; } }
+        public override string UserAgent { get { return UserAgentValue; } }
+        public override string ApplicationPath { get { return "/"; } }
+        public override string AppRelativeCurrentExecutionFilePath { get { return "~/"; } }
+        public override string PathInfo { get { return ""; } }
+        public override bool IsAuthenticated { get { return true; } }
+    }
+
+    public class FakeResponse : HttpResponseBase
+    {
+        public readonly MemoryStream Body = new MemoryStream();
+        public readonly NameValueCollection Headers2 = new NameValueCollection();
+        public override string ContentType { get; set; }
+        public override void BinaryWrite(byte[] buffer) { Body.Write(buffer, 0, buffer.Length); }
+        public override void AddHeader(string name, string value) { Headers2.Add(name, value); }
+        public override void End() { }
+        public override string ApplyAppPathModifier(string virtualPath) { return virtualPath; }
+    }
+}
