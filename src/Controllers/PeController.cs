@@ -60,7 +60,7 @@ namespace WebUI.Controllers
             {
                 using (ExcelPackage package = new ExcelPackage(stream))
                 {
-                    using (ExcelWorksheet worksheet = package.Workbook.Worksheets.Add(sheetName))
+                    ExcelWorksheet worksheet = package.Workbook.Worksheets.Add(sheetName);
                     {
                         int start = 1;
                         start += 2;
@@ -177,7 +177,7 @@ namespace WebUI.Controllers
             {
                 using (ExcelPackage package = new ExcelPackage(stream))
                 {
-                    using (ExcelWorksheet worksheet = package.Workbook.Worksheets.Add(sheetName))
+                    ExcelWorksheet worksheet = package.Workbook.Worksheets.Add(sheetName);
                     {
                         int start = 1;
                         start += 2;

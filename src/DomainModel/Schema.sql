@@ -51,4 +51,4 @@ CREATE TABLE IF NOT EXISTS Roles (RoleName VARCHAR(100) PRIMARY KEY) DEFAULT CHA
 CREATE TABLE IF NOT EXISTS UsersInRoles (UserName VARCHAR(100) NOT NULL, RoleName VARCHAR(100) NOT NULL, PRIMARY KEY (UserName, RoleName)) DEFAULT CHARSET=utf8mb4;
 
 INSERT IGNORE INTO Roles (RoleName) VALUES ('Administrators'), ('Users'), ('Experts'), ('Police');
-INSERT IGNORE INTO Configuration (`Key`, Value) VALUES ('Counter', '0');
+INSERT IGNORE INTO Configuration (`Key`, Value) VALUES ('Counter', '0'), ('HomeListCount', '8');

@@ -2,11 +2,14 @@ using System;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
+using System.Reflection;
 using System.Security.Principal;
 using System.Web;
+using System.Web.Security;
 using System.Web.Mvc;
 using System.Web.Routing;
 using MySqlConnector;
+using WebUI.Services;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -19,6 +22,23 @@ namespace WebUI.Tests
     public abstract class TestBase
     {
         protected static readonly string ConnectionString = ConfigurationManager.ConnectionStrings["PoliceHealth"].ConnectionString;
+
+        /// <summary>
+        /// Mono 在 ASP.NET 宿主之外只读 machine.config 的 system.web：把 App.config 中的会员与角色配置交给 Membership 与 Roles
+        /// </summary>
+        static TestBase()
+        {
+            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            typeof(Roles).GetField("config", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, config.GetSection("system.web/roleManager"));
+            var roleProvider = new MariaDbRoleProvider();
+            roleProvider.Initialize("MariaDbRoleProvider", new NameValueCollection { { "connectionString", ConnectionString } });
+            typeof(Roles).GetField("providersCollection", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new RoleProviderCollection { roleProvider });
+            var provider = new MariaDbMembershipProvider();
+            provider.Initialize("MariaDbMembershipProvider", new NameValueCollection { { "connectionString", ConnectionString } });
+            var providers = new MembershipProviderCollection { provider };
+            typeof(Membership).GetField("providers", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, providers);
+            typeof(Membership).GetField("provider", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, provider);
+        }
 
         protected TestBase()
         {

@@ -268,12 +268,12 @@ namespace WebUI.Controllers
 
             if (departmentId != null && departmentId > 0)
             {
-                items = items.Where(r => r.Profile != null && (r.Profile.DepartmentId == departmentId || r.Profile.Department.ParentId == departmentId));
+                items = items.Where(r => r.Profile != null && (r.Profile.DepartmentId == departmentId || r.Profile.Department != null && r.Profile.Department.ParentId == departmentId));
             }
 
             if (!string.IsNullOrEmpty(keyword))
             {
-                items = items.Where(r => r.PoliceId.Contains(keyword) || (r.Profile != null && (r.Profile.Name.Contains(keyword) || r.Profile.Department.Name.Contains(keyword))));
+                items = items.Where(r => r.PoliceId.Contains(keyword) || (r.Profile != null && (r.Profile.Name.Contains(keyword) || r.Profile.Department != null && r.Profile.Department.Name.Contains(keyword))));
             }
 
             if (!string.IsNullOrEmpty(sortColumn) && !string.IsNullOrEmpty(sortDirection))

@@ -82,6 +82,7 @@ namespace WebUI.Controllers
             else
             {                
                 ViewData["ArticleCategoryId"] = new SelectList(GetDropDownList(_articlesRepository.Categories.Cast<IHierachical>()), "Id", "Name", authority.ArticleCategoryId);
+                ViewData["DepartmentId"] = new SelectList(GetDropDownList(_departmentsRepository.Departments.Cast<IHierachical>()), "Id", "Name", authority.DepartmentId);
                 return View(authority);
             }
         }

@@ -20,6 +20,7 @@ namespace WebUI.Controllers
 
         public ActionResult Index()
         {
+            ViewData["Count"] = int.Parse(_configurationsRepository["HomeListCount"]);
             return View();
         }
 

@@ -66,7 +66,7 @@ namespace WebUI.Controllers
         [Authorize(Roles = "Users")]
         public ActionResult My(int? page, string sortColumn, string sortDirection, int? year)
         {
-            int year2 = _peResultRepository.Items.Where(x => x.Year != null).Select(x => x.Year).Distinct().OrderByDescending(x => x).FirstOrDefault().Value;
+            int year2 = _peResultRepository.Items.Where(x => x.Year != null).Select(x => x.Year).Distinct().OrderByDescending(x => x).FirstOrDefault() ?? 0;
 
 			int count;
             var peResults = SearchRecords(page, sortColumn, sortDirection, year ?? year2, null, null, null, null, null, null, null, out count);
@@ -104,7 +104,7 @@ namespace WebUI.Controllers
                 items = items.Where(x => ownName != null && x.Name == ownName);
             }
 
-            items = items.Where(x => (!year.HasValue || x.Year == year) && (org == null || x.Organization == org) && (level == null || x.Level == level) && (name == null || x.Name.Contains(name)) && (sex == null || x.Sex == sex) && (!ageFrom.HasValue || x.Age >= ageFrom) && (!ageTo.HasValue || x.Age <= ageTo));
+            items = items.Where(x => (!year.HasValue || x.Year == year) && (string.IsNullOrEmpty(org) || x.Organization == org) && (string.IsNullOrEmpty(level) || x.Level == level) && (string.IsNullOrEmpty(name) || x.Name.Contains(name)) && (string.IsNullOrEmpty(sex) || x.Sex == sex) && (!ageFrom.HasValue || x.Age >= ageFrom) && (!ageTo.HasValue || x.Age <= ageTo));
             if (!string.IsNullOrEmpty(sortColumn) && !string.IsNullOrEmpty(sortDirection))
             {
                 items = items.OrderBy(sortColumn, sortDirection);

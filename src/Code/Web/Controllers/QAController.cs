@@ -105,7 +105,7 @@ namespace WebUI.Controllers
 			questions = questions.Where(q => q.AllowPublish == true);
 
 			int count = questions.Count();
-			ViewData["TotalPages"] = (int)Math.Ceiling((double)count / _pageSize);
+			ViewData["TotalPages"] = (int)Math.Ceiling((double)count / (2 * _pageSize));
 			ViewData["RouteValues"] = new System.Web.Routing.RouteValueDictionary(new { categoryId = categoryId, keyword = keyword });
 
 			return View(questions.OrderBy(sortColumn, sortDirection).Skip((page - 1) * 2 * _pageSize).Take(2 * _pageSize).ToList());
