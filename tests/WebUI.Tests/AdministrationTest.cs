@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Web.Mvc;
 using DomainModel.Concrete;
@@ -16,10 +15,8 @@ namespace WebUI.Tests
 
         private object PeResultCount(string userName)
         {
-            var provider = new WebUI.Services.MariaDbMembershipProvider();
-            provider.Initialize(null, new NameValueCollection { { "connectionString", ConnectionString } });
             var controller = SignIn(new AdminController(new SqlArticlesRepository(ConnectionString), new SqlQARepository(ConnectionString),
-                new SqlUserProfilesRepository(ConnectionString), new WebUI.Services.MembershipService(provider), new SqlPeResultRepository(ConnectionString), _authorities), userName, "Users");
+                new SqlUserProfilesRepository(ConnectionString), new WebUI.Services.MembershipService(), new SqlPeResultRepository(ConnectionString), _authorities), userName, "Users");
             return ((ViewResult)controller.Index()).ViewData["PeResultCount"];
         }
 

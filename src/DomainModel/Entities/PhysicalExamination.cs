@@ -89,7 +89,6 @@ namespace DomainModel.Entities
     {
         public int Id { get; set; }
         public int PeResultId { get; set; }
-        public string Name { get; set; }
         public string Diagnosis { get; set; }
     }
 
