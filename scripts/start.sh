@@ -12,7 +12,8 @@ mkdir -p "$RUN"
 [ -f "$RUN/fastcgi.pid" ] && kill "$(cat "$RUN/fastcgi.pid")" 2>/dev/null || true
 [ -f "$RUN/nginx.pid" ] && kill "$(cat "$RUN/nginx.pid")" 2>/dev/null || true
 sleep 1
-(cd "$WEBROOT" && nohup fastcgi-mono-server4 /applications=/:"$WEBROOT" /socket=tcp:127.0.0.1:$FASTCGI > "$RUN/fastcgi.log" 2>&1 & echo $! > "$RUN/fastcgi.pid")
+(cd "$WEBROOT" && exec nohup fastcgi-mono-server4 /applications=/:"$WEBROOT" /socket=tcp:127.0.0.1:$FASTCGI > "$RUN/fastcgi.log" 2>&1) &
+echo $! > "$RUN/fastcgi.pid"
 sed -e "s#__PORT__#$PORT#g" -e "s#__FASTCGI__#$FASTCGI#g" -e "s#__RUN__#$RUN#g" -e "s#__WEBROOT__#$WEBROOT#g" \
     "$ROOT/deploy/nginx.conf" > "$RUN/nginx.conf"
 nginx -c "$RUN/nginx.conf"

@@ -123,8 +123,12 @@ namespace WebUI.Tests
             Assert.Equal("栏目管理", authority.Name);
             Assert.Equal(category.Id, authority.ArticleCategoryId);
             _authorities.SaveUserAuthorities("admin", new[] { authority.Id });
+            var article = Post("要闻", category.Id, true);
+            _articles.CreateTag(new[] { new ArticleTag { ArticleId = article.Id, Name = "体检" } });
 
             controller.Delete(category.Id);
+            Assert.Empty(_articles.Articles);
+            Assert.Equal(0L, Sql("SELECT COUNT(*) FROM ArticleTag"));
             Assert.Equal("公告", _articles.Categories.Single().Name);
             Assert.Empty(_authorities.Authorities);
             Assert.Equal(0L, Sql("SELECT COUNT(*) FROM UserAuthority"));

@@ -68,6 +68,8 @@ namespace DomainModel.Concrete
 
         public void DeleteCategory(int id)
         {
+            Execute("DELETE FROM ArticleTag WHERE ArticleId IN (SELECT Id FROM Article WHERE CategoryId=@p0)", id);
+            Execute("DELETE FROM Article WHERE CategoryId=@p0", id);
             Delete<ArticleCategory>(id);
         }
     }

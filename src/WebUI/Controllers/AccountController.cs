@@ -177,7 +177,7 @@ namespace WebUI.Controllers
         [AcceptVerbs(HttpVerbs.Post)]
         public ActionResult CreateRole(string roleName)
         {
-            if (!string.IsNullOrEmpty(roleName))
+            if (!string.IsNullOrWhiteSpace(roleName))
                 _role.CreateRole(roleName.Trim());
             else
                 TempData["Message"] = "请输入角色名";

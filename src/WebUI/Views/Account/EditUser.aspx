@@ -5,7 +5,7 @@
     <% using (Html.BeginForm()) { %>
         <p>姓名：<%= Html.TextBox("name", Model.Name) %></p>
         <p>警号：<%= Html.TextBox("policeId", Model.PoliceId) %></p>
-        <p>部门：<%= Html.DropDownList("departmentId", (SelectList)ViewData["DepartmentId"], "") %></p>
+        <p>部门：<%= Html.DropDownList("departmentId", "") %></p>
         <h3>角色</h3>
         <% foreach (var role in (Dictionary<string, bool>)ViewData["Roles"]) { %>
             <label><input type="checkbox" name="roles" value="<%: role.Key %>" <%= role.Value ? "checked=\"checked\"" : "" %> /> <%: role.Key %></label>
