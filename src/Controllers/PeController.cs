@@ -25,7 +25,7 @@ namespace WebUI.Controllers
             var profile = _userProfilesRepository.GetProfile(HttpContext.User.Identity.Name);
             if (User.IsInRole("Administrators"))
             {
-                var organizations = profile.Authorities.Where(a => a.Name == "健康档案管理" && !a.DepartmentId.HasValue).Select(a => a.Department.Name).ToList();
+                var organizations = profile.Authorities.Where(a => a.Name == "健康档案管理" && a.Department != null).Select(a => a.Department.Name).ToList();
                 return _peResultRepository.Items.Where(x => organizations.Any(a => a == x.Organization))
                     .Where(x => organizations.Any(a => a == x.Organization))
                     .Where(x => (!year.HasValue || x.Year == year) && (org == null || x.Organization == org) && (level == null || x.Level == level) && (name == null || x.Name.Contains(name)) && (sex == null || x.Sex == sex) && (!ageFrom.HasValue || x.Age >= ageFrom) && (!ageTo.HasValue || x.Age <= ageTo));

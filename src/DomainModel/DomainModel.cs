@@ -35,7 +35,7 @@ namespace DomainModel
 
         public static IQueryable<T> ThenBy<T>(this IQueryable<T> source, string sortColumn, string sortDirection)
         {
-            if (!typeof(IOrderedQueryable<T>).IsAssignableFrom(source.Expression.Type))
+            if (!typeof(IOrderedQueryable<T>).IsAssignableFrom(source.Expression.Type) || source.Expression is ConstantExpression)
                 return source.OrderBy(sortColumn, sortDirection);
             return Sort(source, sortColumn, sortDirection == "Descending" ? "ThenByDescending" : "ThenBy");
         }

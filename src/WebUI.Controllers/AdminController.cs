@@ -43,7 +43,7 @@ namespace WebUI.Controllers {
                 if (authorities.Count(x => x.Name == "健康档案管理" && !x.DepartmentId.HasValue) > 0) {
                     ViewData["PeResultCount"] = _peResultRepository.Items.Count();
                 } else {
-                    List<Authority> organizations = authorities.Where(x => x.DepartmentId.HasValue).ToList();
+                    List<Authority> organizations = authorities.Where(x => x.Name == "健康档案管理" && x.DepartmentId.HasValue).ToList();
                     ViewData["PeResultCount"] = _peResultRepository.Items.ToList().Count(x => organizations.Any(a => a.Department.Name == x.Organization));
                 }
             } else {

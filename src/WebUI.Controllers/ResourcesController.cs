@@ -58,7 +58,7 @@ namespace WebUI.Controllers
             Resource resource = new Resource();
             try
             {
-                filedata.InputStream.Read(fileContents, 0, filedata.ContentLength);
+                fileContents = new System.IO.BinaryReader(filedata.InputStream).ReadBytes(filedata.ContentLength);
                 resource.FileContents = fileContents;
                 resource.ContentType = filedata.ContentType;
                 resource.OriginalFileName = System.IO.Path.GetFileName(filedata.FileName);  //只保留文件名，将所有路径剔除掉
@@ -89,7 +89,7 @@ namespace WebUI.Controllers
             Resource resource = new Resource();
             try
             {
-                filedata.InputStream.Read(fileContents, 0, filedata.ContentLength);
+                fileContents = new System.IO.BinaryReader(filedata.InputStream).ReadBytes(filedata.ContentLength);
                 resource.FileContents = fileContents;
                 resource.ContentType = filedata.ContentType;
                 resource.OriginalFileName = System.IO.Path.GetFileName(filedata.FileName);  //只保留文件名，将所有路径剔除掉
@@ -100,10 +100,10 @@ namespace WebUI.Controllers
             }
             catch (Exception e)
             {
-                err = e.ToString();
+                err = e.Message;
             }
 
-            return Content("{err:'" + err + "',msg:'" + Url.Action("Index", new { id = resource.Id }) + "'}");
+            return Json(new { err, msg = err.Length > 0 ? string.Empty : Url.Action("Index", new { id = resource.Id }) }, "text/html");
         }
 
         [Authorize(Roles = "Administrators")]

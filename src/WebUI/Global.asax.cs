@@ -35,7 +35,16 @@ namespace WebUI
 
         protected override IController GetControllerInstance(RequestContext requestContext, Type controllerType)
         {
+            if (controllerType == null)
+            {
+                return base.GetControllerInstance(requestContext, controllerType);
+            }
             return (IController)container.Resolve(controllerType);
+        }
+
+        public override void ReleaseController(IController controller)
+        {
+            container.Release(controller);
         }
 
         private WindsorContainer container;

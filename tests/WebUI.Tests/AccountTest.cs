@@ -78,6 +78,7 @@ namespace WebUI.Tests
             var result = Controller(null).LogOn("zhang", "secret1", false, "/Pe/My");
             Assert.Equal("zhang", _formsAuth.UserName);
             Assert.Equal("/Pe/My", ((RedirectResult)result).Url);
+            Assert.IsType<RedirectToRouteResult>(Controller(null).LogOn("zhang", "secret1", false, "//example.com/Pe/My"));
         }
 
         [Fact]

@@ -66,8 +66,10 @@ namespace WebUI.Tests
         [Fact]
         public void ContributeStoresUnpublishedArticleOfTheUser()
         {
-            var result = (RedirectToRouteResult)Articles("user", "Users").Contribute(new Article { Title = "投稿", CategoryId = Category("新闻").Id, AllowPublish = true, IsHighlight = true });
-            var article = _articles.Articles.Single();
+            var notice = Post("公告", Category("通知").Id, true);
+            var result = (RedirectToRouteResult)Articles("user", "Users").Contribute(new Article { Id = notice.Id, Title = "投稿", CategoryId = Category("新闻").Id, AllowPublish = true, IsHighlight = true });
+            Assert.Equal("公告", _articles.Articles.Single(a => a.Id == notice.Id).Title);
+            var article = _articles.Articles.Single(a => a.Id != notice.Id);
             Assert.Equal(article.Id, result.RouteValues["id"]);
             Assert.Equal("user", article.PostUserName);
             Assert.False(article.AllowPublish.Value);
@@ -86,6 +88,12 @@ namespace WebUI.Tests
             var result = (ViewResult)Articles(null).Index(parent.Id, null, 1, "PostTime", "Descending");
             Assert.Equal(new[] { "子", "父" }, ((IEnumerable<Article>)result.Model).Select(a => a.Title).OrderBy(t => t));
             Assert.Equal(parent.Id, ((ArticleCategory)result.ViewData["Category"]).Id);
+
+            for (int i = 0; i < 18; i++)
+                Post("旧闻" + i, parent.Id, true);
+            result = (ViewResult)Articles(null).Index(parent.Id, null, 1, "PostTime", "Descending");
+            Assert.Equal(20, ((IEnumerable<Article>)result.Model).Count());
+            Assert.Equal(1, result.ViewData["TotalPages"]);
         }
 
         [Fact]
@@ -98,6 +106,7 @@ namespace WebUI.Tests
             controller.Details(published.Id);
             controller.Details(published.Id);
             controller.Details(draft.Id);
+            Assert.IsType<HttpNotFoundResult>(controller.Details(draft.Id + 1));
             Assert.Equal(2, _articles.Articles.Single(a => a.Id == published.Id).Clicks);
             Assert.Equal(0, _articles.Articles.Single(a => a.Id == draft.Id).Clicks);
         }

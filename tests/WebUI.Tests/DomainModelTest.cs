@@ -23,6 +23,7 @@ namespace WebUI.Tests
             Assert.Equal(new[] { "b", "c", "a" }, profiles.OrderBy("Department.Name", "Ascending").ThenBy("Score", "Ascending").Select(p => p.UserName));
             IQueryable<UserProfile> ordered = profiles.OrderByDescending(p => p.Score);
             Assert.Equal(new[] { "c", "a", "b" }, ordered.ThenBy("UserName", "Descending").Select(p => p.UserName));
+            Assert.Equal(new[] { "c", "b", "a" }, profiles.ThenBy("UserName", "Descending").Select(p => p.UserName));
         }
 
         [Fact]
@@ -57,6 +58,8 @@ namespace WebUI.Tests
             var repository = new SqlConfigurationsRepository(ConnectionString);
             repository["Counter"] = (int.Parse(repository["Counter"]) + 1).ToString();
             Assert.Equal("1", repository["Counter"]);
+            repository["Counter"] = null;
+            Assert.Null(repository["Counter"]);
         }
 
         [Fact]

@@ -64,6 +64,16 @@ namespace WebUI.Tests
             Assert.Equal(question.PostTime, edited.PostTime);
             Assert.Equal(QuestionState.Closed, edited.State);
             Assert.Equal(1, Score("zhang"));
+
+            Assert.IsType<HttpUnauthorizedResult>(Controller("wang", "Users").PostQuestion(new Question { Id = question.Id, Title = "改题", Body = "改" }));
+            Assert.IsType<HttpUnauthorizedResult>(Controller("wang", "Users").ChangeQuestionState(question.Id, QuestionState.Solved));
+            Assert.Null(Data(Controller("wang", "Users").PostQuestion(question.Id)).Model);
+            Assert.Equal("偏头痛", _qa.Questions.Single().Title);
+            Assert.Equal(QuestionState.Closed, _qa.Questions.Single().State);
+
+            var invalid = Controller("zhang", "Users");
+            invalid.ModelState.AddModelError("CategoryId", "无效");
+            Assert.Equal("无效", ((Question)Data(invalid.PostQuestion(new Question { Title = "无效" })).Model).Title);
         }
 
         [Fact]
@@ -77,6 +87,10 @@ namespace WebUI.Tests
             Assert.Equal(1, Score("li"));
             Assert.False((bool)Data(Controller("zhang", "Users").Question(question.Id))["Resolved"]);
 
+            Assert.IsType<HttpUnauthorizedResult>(Controller("li", "Experts").ChangeAnswerState(answer.Id, AnswerState.Accepted));
+            Assert.IsType<HttpNotFoundResult>(Controller("zhang", "Users").ChangeAnswerState(answer.Id + 1, AnswerState.Accepted));
+            Assert.Equal(1, Score("li"));
+            Controller("zhang", "Users").ChangeAnswerState(answer.Id, AnswerState.Accepted);
             Controller("zhang", "Users").ChangeAnswerState(answer.Id, AnswerState.Accepted);
             Assert.Equal(3, Score("li"));
             Assert.True((bool)Data(Controller(null).Question(question.Id))["Resolved"]);
@@ -86,8 +100,13 @@ namespace WebUI.Tests
         public void QuestionsHidePrivateFromOthersButNotFromExpertsOrAskerAndHideUnpublished()
         {
             Post("zhang", "公开", true, true);
-            Post("zhang", "私密", false, true);
-            Post("zhang", "未发布", true, false);
+            var hidden = Post("zhang", "私密", false, true);
+            var unpublished = Post("zhang", "未发布", true, false);
+            Assert.IsType<HttpNotFoundResult>(Controller("wang", "Users").Question(hidden.Id));
+            Assert.IsType<HttpNotFoundResult>(Controller("li", "Experts").Question(unpublished.Id));
+            Assert.IsType<HttpNotFoundResult>(Controller(null).Question(unpublished.Id + 1));
+            Assert.Equal("私密", ((Question)Data(Controller("li", "Experts").Question(hidden.Id)).Model).Title);
+            Assert.Equal("未发布", ((Question)Data(Controller("zhang", "Users").Question(unpublished.Id)).Model).Title);
 
             Assert.Equal(new[] { "公开" }, Titles(Controller(null).Questions(0, null, 1, "PostTime", "Descending")));
             Assert.Equal(new[] { "公开" }, Titles(Controller("wang", "Users").NewestQuestionsView(10)));
@@ -113,6 +132,7 @@ namespace WebUI.Tests
             _qa.PostAnswer(new Answer { QuestionId = question.Id, Body = "量一下血压", State = AnswerState.NotSolved });
 
             Controller(null).SearchView(" 血压 ");
+            Controller(null).SearchView((string)null);
             Assert.Equal(new[] { "血压" }, Data(Controller(null).SearchView()).Model);
             Assert.Equal(new[] { "头痛" }, Titles(Controller(null).Questions(0, "血压", 1, "PostTime", "Descending")));
             Assert.Equal(new[] { "失眠" }, Titles(Controller(null).Questions(0, "失眠", 1, "PostTime", "Descending")));
@@ -122,10 +142,13 @@ namespace WebUI.Tests
         public void FAQAndPublishTogglesChangeWhatIsShown()
         {
             var question = Post("zhang", "体检前要空腹吗", true, false);
+            Assert.False(Authorized(Controller(null), "ChangeQuestionFAQ"));
+            Assert.False(Authorized(Controller("zhang", "Users"), "ChangeQuestionAllowPublish"));
+            Assert.True(Authorized(Controller("admin", "Administrators"), "ChangeQuestionAllowPublish"));
             Controller("admin", "Administrators").ChangeQuestionFAQ(question.Id, true);
             Assert.Empty(Titles(Controller(null).FAQView(5)));
 
-            Controller("admin", "Administrators", "Users").ChangeQuestionAllowPublish(question.Id, true);
+            Controller("admin", "Administrators").ChangeQuestionAllowPublish(question.Id, true);
             Assert.Equal(new[] { "体检前要空腹吗" }, Titles(Controller(null).FAQView(5)));
 
             Controller("admin", "Administrators").ChangeQuestionFAQ(question.Id, false);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Security.Principal;
 using System.Web;
@@ -76,6 +77,18 @@ namespace WebUI.Tests
             return controller;
         }
 
+        /// <summary>
+        /// 像 MVC 那样在动作之前运行它的授权过滤器：未获授权时返回 false
+        /// </summary>
+        protected static bool Authorized(Controller controller, string action)
+        {
+            var descriptor = new ReflectedControllerDescriptor(controller.GetType()).GetCanonicalActions().First(a => a.ActionName == action);
+            var context = new AuthorizationContext(controller.ControllerContext, descriptor);
+            foreach (var filter in FilterProviders.Providers.GetFilters(controller.ControllerContext, descriptor))
+                (filter.Instance as IAuthorizationFilter)?.OnAuthorization(context);
+            return context.Result == null;
+        }
+
         protected static FakeHttpContext Context(Controller controller)
         {
             return (FakeHttpContext)controller.HttpContext;
@@ -87,11 +100,13 @@ namespace WebUI.Tests
         private IPrincipal _user;
         private readonly FakeRequest _request = new FakeRequest();
         private readonly FakeResponse _response = new FakeResponse();
+        private readonly System.Collections.Hashtable _items = new System.Collections.Hashtable();
 
         public FakeHttpContext(IPrincipal user) { _user = user; }
         public override IPrincipal User { get { return _user; } set { _user = value; } }
         public override HttpRequestBase Request { get { return _request; } }
         public override HttpResponseBase Response { get { return _response; } }
+        public override System.Collections.IDictionary Items { get { return _items; } }
         public FakeRequest FakeRequest { get { return _request; } }
         public FakeResponse FakeResponse { get { return _response; } }
     }
@@ -119,5 +134,12 @@ namespace WebUI.Tests
         public override void AddHeader(string name, string value) { Headers2.Add(name, value); }
         public override void End() { }
         public override string ApplyAppPathModifier(string virtualPath) { return virtualPath; }
+        public override HttpCachePolicyBase Cache { get { return new FakeCachePolicy(); } }
+    }
+
+    public class FakeCachePolicy : HttpCachePolicyBase
+    {
+        public override void SetProxyMaxAge(TimeSpan delta) { }
+        public override void AddValidationCallback(HttpCacheValidateHandler handler, object data) { }
     }
 }

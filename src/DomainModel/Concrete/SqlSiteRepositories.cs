@@ -52,7 +52,7 @@ namespace DomainModel.Concrete
 
         public string this[string key]
         {
-            get { return (string)Scalar("SELECT Value FROM Configuration WHERE `Key`=@p0", key); }
+            get { return Scalar("SELECT Value FROM Configuration WHERE `Key`=@p0", key) as string; }
             set { Execute("INSERT INTO Configuration (`Key`, Value) VALUES (@p0, @p1) ON DUPLICATE KEY UPDATE Value=@p1", key, value); }
         }
     }

@@ -103,6 +103,15 @@ namespace WebUI.Controllers
             var details = _detailsRepository.Items.Where(d => d.RecordId == id);
             var record = _recordsRepository.Records.Where(r => r.Id == id).FirstOrDefault();
             var items = _itemsRepository.Items.OrderBy(i => i.Id);
+            if (record == null)
+            {
+                return HttpNotFound();
+            }
+            var userProfile = _userProfilesRepository.GetProfile(HttpContext.User.Identity.Name);
+            if (!(userProfile != null && record.PoliceId == userProfile.PoliceId || HttpContext.User.IsInRole("Administrators") && CanManage(id)))
+            {
+                return new HttpUnauthorizedResult();
+            }
 
             ViewData["Record"] = record;
             ViewData["UserProfile"] = record.Profile;
@@ -129,6 +138,14 @@ namespace WebUI.Controllers
             else
             {
                 var record = _recordsRepository.Records.Where(c => c.Id == id).FirstOrDefault();
+                if (record == null)
+                {
+                    return HttpNotFound();
+                }
+                if (!CanManage(record.Id))
+                {
+                    return new HttpUnauthorizedResult();
+                }
                 ViewData["Record"] = record;
                 ViewData["UserProfile"] = record.Profile;
 
@@ -144,6 +161,10 @@ namespace WebUI.Controllers
             if (id != null)
             {
                 recordId = id.Value;
+                if (!CanManage(recordId))
+                {
+                    return new HttpUnauthorizedResult();
+                }
 
                 var record = _recordsRepository.Records.Where(r => r.Id == recordId).FirstOrDefault();
                 if (record != null)
@@ -190,7 +211,7 @@ namespace WebUI.Controllers
                                 var itemValueTemp = Request.Form.Get("item-" + item.Id + "-" + itemOptionId);
                                 if (!string.IsNullOrEmpty(itemValueTemp))
                                 {
-                                    itemValue = Regex.Replace(itemValue, @"\{" + itemOptionId + @"\}", itemValueTemp);
+                                    itemValue = itemValue.Replace("{" + itemOptionId + "}", itemValueTemp);
                                 }
                                 else
                                 {
@@ -229,7 +250,7 @@ namespace WebUI.Controllers
                                     var itemValueTemp = Request.Form.Get("item-" + item.Id + "-" + itemOptionId);
                                     if (!string.IsNullOrEmpty(itemValueTemp))
                                     {
-                                        itemValue = Regex.Replace(itemValue, @"\{" + itemOptionId + @"\}", itemValueTemp);
+                                        itemValue = itemValue.Replace("{" + itemOptionId + "}", itemValueTemp);
                                     }
                                     else
                                     {
@@ -251,6 +272,10 @@ namespace WebUI.Controllers
         [AcceptVerbs(HttpVerbs.Post)]
         public ActionResult Delete(int id)
         {
+            if (!CanManage(id))
+            {
+                return new HttpUnauthorizedResult();
+            }
             _detailsRepository.DeleteByRecordId(id);
             _recordsRepository.Delete(id);
 
@@ -288,6 +313,15 @@ namespace WebUI.Controllers
             }
 
             return items;
+        }
+
+        /// <summary>
+        /// 当前用户能否管理该记录：与列表相同，按录入人和健康档案管理权限判断
+        /// </summary>
+        private bool CanManage(int id)
+        {
+            int count;
+            return SearchRecords(null, null, null, null, null, _authoritiesRepository.GetUserAuthorities(HttpContext.User.Identity.Name), out count).Any(r => r.Id == id);
         }
 
         private IEnumerable<Department> GetDropDownList(IEnumerable<Department> departments, IEnumerable<Authority> authorities)

@@ -47,7 +47,7 @@ namespace WebUI.Controllers
                 return View();
             }
             _formsAuth.SignIn(userName, rememberMe ?? false);
-            if (!string.IsNullOrEmpty(returnUrl) && returnUrl.StartsWith("/"))
+            if (Url.IsLocalUrl(returnUrl))
                 return Redirect(returnUrl);
             return RedirectToAction("Index", "Home");
         }

@@ -49,6 +49,9 @@ namespace WebUI.Controllers
             }
             else { //edit category
                 var category = _articlesRepository.Categories.Where(c => c.Id == id).FirstOrDefault();
+                if (category == null) {
+                    return HttpNotFound();
+                }
                 ViewData["ParentId"] = new SelectList(_articlesRepository.Categories.Where(c =>c.Id!=id&& ((!c.ParentId.HasValue) || c.ParentId == 0)).ToList(), "Id", "Name",category.ParentId);
                 var status = new List<KeyValuePair<string,ArticleCategoryState>>() {
                         new KeyValuePair<string,ArticleCategoryState>("正常",ArticleCategoryState.Normal),

@@ -92,6 +92,10 @@ namespace WebUI.Controllers
                 return View();
             }
             Article article = _articlesRepository.Articles.Where(a => a.Id == id).FirstOrDefault();
+            if (article == null)
+            {
+                return HttpNotFound();
+            }
             ViewData["CategoryId"] = new SelectList(GetDropDownList(_articlesRepository.Categories, _authoritiesRepository.GetUserAuthorities(HttpContext.User.Identity.Name)), "Id", "Name", article.CategoryId);
             if (article.Tags != null && article.Tags.Count > 0)
             {
@@ -134,10 +138,10 @@ namespace WebUI.Controllers
 
                 if (!string.IsNullOrEmpty(article.SubjectImage))
                 {
-                    string serverName = "http://" + HttpContext.Request.ServerVariables["SERVER_NAME"].ToString();
+                    string serverName = "http://" + HttpContext.Request.ServerVariables["SERVER_NAME"].ToString().ToLower();
                     if (article.SubjectImage.Trim().ToLower().StartsWith(serverName))
                     {
-                        article.SubjectImage = article.SubjectImage.Substring(article.SubjectImage.Trim().ToLower().IndexOf(serverName) + serverName.Length);
+                        article.SubjectImage = article.SubjectImage.Trim().Substring(article.SubjectImage.Trim().ToLower().IndexOf(serverName) + serverName.Length);
                     }
                 }
                 article.PostTime = DateTime.Now;
@@ -214,6 +218,7 @@ namespace WebUI.Controllers
         {
             if (ModelState.IsValid)
             {
+                article.Id = 0;
                 article.PostUserName = User.Identity.Name;
                 article.PostTime = DateTime.Now;
                 article.AllowPublish = false;
@@ -352,7 +357,9 @@ namespace WebUI.Controllers
         public ActionResult Index(int? categoryId, string keyword, int page, string sortColumn, string sortDirection)
         {
             int count;
-            IEnumerable<Article> articles = SearchArticles(categoryId, keyword, page, sortColumn, sortDirection, out count).Where(a => a.AllowPublish == true);
+            IEnumerable<Article> articles = SearchArticles(categoryId, keyword, null, sortColumn, sortDirection, out count).Where(a => a.AllowPublish == true);
+            count = articles.Count();
+            articles = articles.Skip((page - 1) * _pageSize).Take(_pageSize);
             ViewData["TotalPages"] = (int)Math.Ceiling((double)count / _pageSize);
             ViewData["RouteValues"] = new RouteValueDictionary(new { keyword });
             if ((categoryId > 0))
@@ -371,6 +378,10 @@ namespace WebUI.Controllers
         public ActionResult Details(int id)
         {
             Article article = _articlesRepository.Articles.Where(a => a.Id == id).FirstOrDefault();
+            if (article == null)
+            {
+                return HttpNotFound();
+            }
             if (article.AllowPublish.HasValue && article.AllowPublish.Value == true)
             {
                 //增加文章浏览次数
@@ -439,7 +450,7 @@ namespace WebUI.Controllers
                 {
                     articleList.Add(new KeyValuePair<ArticleCategory, IEnumerable<Article>>(category, articles.Take(count).ToList()));
                 }
-                articleCount.Add(category.Id, itemCount);
+                articleCount.Add(category.Id, articles.Count());
             }
             ViewData["articleCount"] = articleCount;
             ViewData["count"] = count;
@@ -478,11 +489,12 @@ namespace WebUI.Controllers
             {
                 articles = articles.Where(a => a.Tags.Any(t => t.Name.Contains(keyword)) || a.Title.Contains(keyword));
             }
-            articles = articles.OrderByDescending(a => a.IsTopMost).ThenByDescending(a => a.PostTime);
+            articles = articles.OrderByDescending(a => a.IsTopMost);
             if (!string.IsNullOrEmpty(sortColumn) && !string.IsNullOrEmpty(sortDirection))
             {
                 articles = articles.ThenBy(sortColumn, sortDirection).AsQueryable();
             }
+            articles = ((IOrderedQueryable<Article>)articles).ThenByDescending(a => a.PostTime);
             count = articles.Count();
             if (page != null)
             {

@@ -60,6 +60,10 @@ namespace WebUI.Controllers
             else
             { //edit authority
                 var authority = _authoritiesRepository.Authorities.Where(a => a.Id == id).FirstOrDefault();
+                if (authority == null)
+                {
+                    return HttpNotFound();
+                }
                 ViewData["ArticleCategoryId"] = new SelectList(GetDropDownList(_articlesRepository.Categories.Cast<IHierachical>()), "Id", "Name", authority.ArticleCategoryId);
                 ViewData["DepartmentId"] = new SelectList(GetDropDownList(_departmentsRepository.Departments.Cast<IHierachical>()), "Id", "Name", authority.DepartmentId);
                 return View(authority);

@@ -152,7 +152,7 @@ namespace WebUI.Controllers
                         || x.Details != null && x.Details.Any(d => d.Diagnosis.Contains("肺"))).ToString(),//13
                     queryAll.Count(x => !x.Result.Contains("血压") && !x.Result.Contains("血脂") 
                         && !x.Result.Contains("心") && !x.Result.Contains("脑")
-                        && !x.Result.Contains("肾") && !x.Result.Contains("肝") 
+                        && !x.Result.Contains("肾") && !x.Result.Contains("肝") && !x.Result.Contains("胆")
                         && !x.Result.Contains("肠") && !x.Result.Contains("胃") 
                         && !x.Result.Contains("糖尿") && !x.Result.Contains("风湿")
                         && !x.Result.Contains("肿瘤") 
@@ -165,6 +165,7 @@ namespace WebUI.Controllers
                             && !x.Details.Any(d => d.Diagnosis.Contains("脑"))
                             && !x.Details.Any(d => d.Diagnosis.Contains("肾"))
                             && !x.Details.Any(d => d.Diagnosis.Contains("肝"))
+                            && !x.Details.Any(d => d.Diagnosis.Contains("胆"))
                             && !x.Details.Any(d => d.Diagnosis.Contains("肠"))
                             && !x.Details.Any(d => d.Diagnosis.Contains("胃"))
                             && !x.Details.Any(d => d.Diagnosis.Contains("糖尿"))
@@ -186,7 +187,7 @@ namespace WebUI.Controllers
             var rates = new List<string>();
             foreach(var diseaseSample in summary.HighDiseases[0])
             {
-                rates.Add((double.Parse(diseaseSample) / normalCount * 100).ToString("F2"));
+                rates.Add((normalCount == 0 ? 0 : double.Parse(diseaseSample) / normalCount * 100).ToString("F2"));
             }
             summary.HighDiseases.Add(rates.ToArray());
 

@@ -113,7 +113,17 @@ namespace WebUI.Controllers
 
 		public ActionResult Question(int id)
 		{
-			var question = _qaRepository.Questions.Where(q => q.Id == id).FirstOrDefault();
+			var questions = _qaRepository.Questions.Where(q => q.Id == id);
+			if (!HttpContext.User.IsInRole("Administrators"))
+			{
+				questions = questions.Where(q => q.PostUserName == HttpContext.User.Identity.Name ||
+					q.AllowPublish == true && (q.IsPublic == true || HttpContext.User.IsInRole("Experts")));
+			}
+			var question = questions.FirstOrDefault();
+			if (question == null)
+			{
+				return HttpNotFound();
+			}
 			ViewData["Resolved"] = question.Answers.Any(a => a.State.Value == AnswerState.Accepted);
 
 			return View(_qaRepository.Questions.Where(q => q.Id == id).FirstOrDefault());
@@ -122,7 +132,7 @@ namespace WebUI.Controllers
 		[Authorize(Roles="Users")]
 		public ActionResult PostQuestion(int? id)
 		{
-			Question question = _qaRepository.Questions.Where(q => q.Id == id).FirstOrDefault();
+			Question question = _qaRepository.Questions.Where(q => q.Id == id && q.PostUserName == User.Identity.Name).FirstOrDefault();
 			ViewData["CategoryId"] = new SelectList(_qaRepository.QuestionCategories.ToList(), "Id", "Name", question == null ? null as int? : question.CategoryId);
 
 			return View(question);
@@ -148,6 +158,10 @@ namespace WebUI.Controllers
 				}
 				else
 				{
+					if (!_qaRepository.Questions.Any(q => q.Id == question.Id && q.PostUserName == User.Identity.Name))
+					{
+						return new HttpUnauthorizedResult();
+					}
 					_qaRepository.PostQuestion(question, true);
 				}
 
@@ -156,17 +170,22 @@ namespace WebUI.Controllers
 
 			ViewData["CategoryId"] = new SelectList(_qaRepository.QuestionCategories.ToList(), "Id", "Name", question == null ? null as int? : question.CategoryId);
 
-			return RedirectToAction("PostQuestion");
+			return View(question);
 		}
 
 		[Authorize(Roles = "Users")]
 		public ActionResult ChangeQuestionState(int id, QuestionState state)
 		{
+			if (!_qaRepository.Questions.Any(q => q.Id == id && q.PostUserName == User.Identity.Name))
+			{
+				return new HttpUnauthorizedResult();
+			}
 			_qaRepository.ChangeQuestionState(id, state);
 
 			return RedirectToAction("Question", new { id = id });
 		}
 
+		[Authorize(Roles = "Administrators")]
 		[AcceptVerbs(HttpVerbs.Post)]
 		public ActionResult ChangeQuestionFAQ(int id, bool isFAQ)
 		{
@@ -175,7 +194,7 @@ namespace WebUI.Controllers
 			return RedirectToAction("List");
 		}
 
-		[Authorize(Roles = "Users")]
+		[Authorize(Roles = "Administrators")]
 		public ActionResult ChangeQuestionAllowPublish(int id, bool allowPublish)
 		{
 			_qaRepository.ChangeQuestionAllowPublish(id, allowPublish);
@@ -253,9 +272,20 @@ namespace WebUI.Controllers
 		[Authorize(Roles = "Administrators, Users, Experts")]
 		public ActionResult ChangeAnswerState(int id, AnswerState state)
 		{
-			_qaRepository.ChangeAnswerState(id, state);
 			var answer = _qaRepository.Answers.Where(a => a.Id == id).FirstOrDefault();
-			_profileRepository.IncreaseScore(answer.PostUserName, 2);
+			if (answer == null)
+			{
+				return HttpNotFound();
+			}
+			if (answer.Question.PostUserName != User.Identity.Name)
+			{
+				return new HttpUnauthorizedResult();
+			}
+			_qaRepository.ChangeAnswerState(id, state);
+			if (state == AnswerState.Accepted && answer.State != AnswerState.Accepted)
+			{
+				_profileRepository.IncreaseScore(answer.PostUserName, 2);
+			}
 
 			return RedirectToAction("Question", new { id = answer.QuestionId });
 		}
@@ -271,7 +301,10 @@ namespace WebUI.Controllers
 		[AcceptVerbs(HttpVerbs.Post)]
 		public ActionResult SearchView(string keyword)
 		{
-			_keywordsRepository.Add(keyword.Trim(), SearchType.Question);
+			if (!string.IsNullOrWhiteSpace(keyword))
+			{
+				_keywordsRepository.Add(keyword.Trim(), SearchType.Question);
+			}
 
 			return RedirectToAction("Questions", new { categoryId = 0, keyword = keyword });
 		}

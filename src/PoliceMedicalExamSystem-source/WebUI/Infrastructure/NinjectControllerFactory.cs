@@ -36,6 +36,7 @@ namespace WebUI.Infrastructure
                 Bind<IDepartmentsRepository>().To<SqlDepartmentsRepository>().WithConstructorArgument("connectionString", ConfigurationManager.ConnectionStrings["PoliceHealth"].ConnectionString);
                 Bind<IPhysicalExaminationItemsRepository>().To<SqlPhysicalExaminationItemsRepository>().WithConstructorArgument("connectionString", ConfigurationManager.ConnectionStrings["PoliceHealth"].ConnectionString);
                 Bind<IPhysicalExaminationRecordsRepository>().To<SqlPhysicalExaminationRecordsRepository>().WithConstructorArgument("connectionString", ConfigurationManager.ConnectionStrings["PoliceHealth"].ConnectionString);
+                Bind<IPhysicalExaminationDetailsRepository>().To<SqlPhysicalExaminationDetailsRepository>().WithConstructorArgument("connectionString", ConfigurationManager.ConnectionStrings["PoliceHealth"].ConnectionString);
                 Bind<IPhysicalExaminationResultsRepository>().To<SqlPhysicalExaminationResultsRepository>().WithConstructorArgument("connectionString", ConfigurationManager.ConnectionStrings["PoliceHealth"].ConnectionString);
                 Bind<IPhysicalExaminationItemOptionsRepository>().To<SqlPhysicalExaminationItemOptionsRepository>().WithConstructorArgument("connectionString", ConfigurationManager.ConnectionStrings["PoliceHealth"].ConnectionString);
                 Bind<IPositionsRepository>().To<SqlPositionsRepository>().WithConstructorArgument("connectionString", ConfigurationManager.ConnectionStrings["PoliceHealth"].ConnectionString);

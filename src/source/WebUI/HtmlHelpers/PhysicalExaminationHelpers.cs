@@ -38,7 +38,7 @@ namespace WebUI.HtmlHelpers
                     var detail = details.Where(d => d.ItemId == item.Id).FirstOrDefault();
                     if (detail != null)
                     {
-                        td2.InnerHtml = detail.ItemValue;
+                        td2.SetInnerText(detail.ItemValue);
                     }
                 }
 
@@ -123,7 +123,7 @@ namespace WebUI.HtmlHelpers
                                 radio.MergeAttribute("id", "item-" + item.Id + "-" + option.Value);
                                 radio.MergeAttribute("name", "item-" + item.Id);
                                 radio.MergeAttribute("value", option.Name);
-                                if (detail != null && (Regex.IsMatch(detail.ItemValue, Regex.Replace(option.Name, @"\{\d+\}", @".*"), RegexOptions.IgnoreCase) || detail.ItemValue.Equals(option.Value, StringComparison.InvariantCultureIgnoreCase)))
+                                if (detail != null && (Regex.IsMatch(detail.ItemValue, FormatPattern(option.Name, @".*"), RegexOptions.IgnoreCase) || detail.ItemValue.Equals(option.Value, StringComparison.InvariantCultureIgnoreCase)))
                                 {
                                     radio.MergeAttribute("checked", "checked");
                                 }
@@ -186,10 +186,11 @@ namespace WebUI.HtmlHelpers
             if (matches != null && matches.Count > 0)
             {
                 List<string> matchvalues = new List<string>();
+                int valueIndex = 0;
                 if (!String.IsNullOrEmpty(value))
                 {
 
-                    Match valueMatch = Regex.Match(value, Regex.Replace(format, @"\{\d+\}", @"(.*)"), RegexOptions.IgnoreCase);
+                    Match valueMatch = Regex.Match(value, FormatPattern(format, @"(.*)"), RegexOptions.IgnoreCase);
                     if (valueMatch.Success)
                     {
                         for (int i = 1; i < valueMatch.Groups.Count; i++)
@@ -213,7 +214,7 @@ namespace WebUI.HtmlHelpers
                             textbox.MergeAttribute("style", "width: 50px; text-align: center;");
                             if (matchvalues.Count() > 0)
                             {
-                                textbox.MergeAttribute("value", matchvalues[Int32.Parse(idMatch.Groups[1].Value)]);
+                                textbox.MergeAttribute("value", matchvalues[valueIndex++]);
                             }
                             sb.Append(textbox.ToString());
                         }
@@ -230,6 +231,14 @@ namespace WebUI.HtmlHelpers
             }
 
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// 把含 {n} 占位符的格式转成匹配整个值的正则：其余文字按原样匹配，占位符换成 placeholder
+        /// </summary>
+        private static string FormatPattern(string format, string placeholder)
+        {
+            return "^" + String.Join(placeholder, Regex.Split(format, @"\{\d+\}").Select(s => Regex.Escape(s))) + "$";
         }
     }
 }
