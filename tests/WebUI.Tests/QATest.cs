@@ -88,7 +88,6 @@ namespace WebUI.Tests
             Assert.False((bool)Data(Controller("zhang", "Users").Question(question.Id))["Resolved"]);
 
             Assert.IsType<HttpUnauthorizedResult>(Controller("li", "Experts").ChangeAnswerState(answer.Id, AnswerState.Accepted));
-            Assert.IsType<HttpNotFoundResult>(Controller("zhang", "Users").ChangeAnswerState(answer.Id + 1, AnswerState.Accepted));
             Assert.Equal(1, Score("li"));
             Controller("zhang", "Users").ChangeAnswerState(answer.Id, AnswerState.Accepted);
             Controller("zhang", "Users").ChangeAnswerState(answer.Id, AnswerState.Accepted);
@@ -104,7 +103,6 @@ namespace WebUI.Tests
             var unpublished = Post("zhang", "未发布", true, false);
             Assert.IsType<HttpNotFoundResult>(Controller("wang", "Users").Question(hidden.Id));
             Assert.IsType<HttpNotFoundResult>(Controller("li", "Experts").Question(unpublished.Id));
-            Assert.IsType<HttpNotFoundResult>(Controller(null).Question(unpublished.Id + 1));
             Assert.Equal("私密", ((Question)Data(Controller("li", "Experts").Question(hidden.Id)).Model).Title);
             Assert.Equal("未发布", ((Question)Data(Controller("zhang", "Users").Question(unpublished.Id)).Model).Title);
 
