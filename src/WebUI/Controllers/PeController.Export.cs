@@ -65,7 +65,7 @@ namespace WebUI.Controllers
                         int start = 1;
                         start += 2;
                         int count;
-                        var dt = SearchRecords(null, null, null, year, org, level, name, sex, ageFrom, ageTo, _authoritiesRepository.GetUserAuthorities(HttpContext.User.Identity.Name), out count);
+                        var peResults = SearchRecords(null, null, null, year, org, level, name, sex, ageFrom, ageTo, _authoritiesRepository.GetUserAuthorities(HttpContext.User.Identity.Name), out count);
 
                         worksheet.Cells[start, 1].Value = "编号";
                         worksheet.Cells[start, 2].Value = "姓名";
@@ -87,7 +87,7 @@ namespace WebUI.Controllers
 
                         start++;
 
-                        foreach (var obj in dt)
+                        foreach (var obj in peResults)
                         {
                             int col = 1;
                             worksheet.Cells[start, col++].Value = obj.Id;
@@ -141,10 +141,8 @@ namespace WebUI.Controllers
             }
             else
             {
-                Encoding content = Encoding.UTF8;
                 fileName += "_" + System.DateTime.Now.Day;
-                Response.AddHeader("Content-Disposition", "attachment; filename=" + HttpUtility.UrlEncode(fileName + ".xlsx", content).ToString());
-                var rstRes = new EmptyResult();
+                Response.AddHeader("Content-Disposition", "attachment; filename=" + HttpUtility.UrlEncode(fileName + ".xlsx", Encoding.UTF8));
                 try
                 {
                     Response.ContentType = "application/octet-stream;charset=UTF-8";
@@ -158,7 +156,7 @@ namespace WebUI.Controllers
                 {
                     Response.End();
                 }
-                return rstRes;
+                return new EmptyResult();
             }
         }
 
@@ -181,7 +179,7 @@ namespace WebUI.Controllers
                     {
                         int start = 1;
                         start += 2;
-                        var dt = _peCollectiveResultRepository.Items.Where(x => (!year.HasValue || x.Year == year) && (organization == null || x.Organization == organization));
+                        var collectiveResults = _peCollectiveResultRepository.Items.Where(x => (!year.HasValue || x.Year == year) && (organization == null || x.Organization == organization));
 
                         worksheet.Cells[start, 1].Value = "单位";
                         worksheet.Cells[start, 2].Value = "机关";
@@ -203,7 +201,7 @@ namespace WebUI.Controllers
 
                         start++;
 
-                        foreach (var obj in dt)
+                        foreach (var obj in collectiveResults)
                         {
                             int col = 1;
 
@@ -256,10 +254,8 @@ namespace WebUI.Controllers
             }
             else
             {
-                Encoding content = Encoding.UTF8;
                 fileName += "_" + System.DateTime.Now.Day;
-                Response.AddHeader("Content-Disposition", "attachment; filename=" + HttpUtility.UrlEncode(fileName + ".xlsx", content).ToString());
-                var rstRes = new EmptyResult();
+                Response.AddHeader("Content-Disposition", "attachment; filename=" + HttpUtility.UrlEncode(fileName + ".xlsx", Encoding.UTF8));
                 try
                 {
                     Response.ContentType = "application/octet-stream;charset=UTF-8";
@@ -273,7 +269,7 @@ namespace WebUI.Controllers
                 {
                     Response.End();
                 }
-                return rstRes;
+                return new EmptyResult();
             }
         }
     }

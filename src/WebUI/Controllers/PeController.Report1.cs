@@ -80,7 +80,7 @@ namespace WebUI.Controllers
 
             var total = queryAll.Count();
 
-            int normalCount = 0;
+            int abnormalCount = 0;
 
             var summary = new PeSummary();
             summary.Overall = new PeSummaryOverall();
@@ -92,24 +92,24 @@ namespace WebUI.Controllers
             
 
             //~30
-            normalCount = queryAll.Where(x => (x.Age <= ageLimit30 || x.DateOfBirth != null && x.Year - x.DateOfBirth.Value.Year <= ageLimit30)
+            abnormalCount = queryAll.Where(x => (x.Age <= ageLimit30 || x.DateOfBirth != null && x.Year - x.DateOfBirth.Value.Year <= ageLimit30)
                 && (x.Result.Trim() != String.Empty && !x.Result.Contains("大致正常") 
                 || (x.Details != null && !x.Details.Any(d => d.Diagnosis.Contains("大致正常"))))).Count();
-            summary.Overall.Abnormal.Add(new KeyValuePair<int, double>(normalCount, 0));
+            summary.Overall.Abnormal.Add(new KeyValuePair<int, double>(abnormalCount, 0));
 
             //31~45
-            normalCount = queryAll.Where(x => (x.Age >= ageLimit31 
+            abnormalCount = queryAll.Where(x => (x.Age >= ageLimit31 
                     && x.Age <= ageLimit45
                     || x.DateOfBirth != null && ((x.Year - x.DateOfBirth.Value.Year) >= ageLimit31 && (x.Year - x.DateOfBirth.Value.Year) <= ageLimit45))
                     && (x.Result.Trim() != String.Empty && !x.Result.Contains("大致正常") 
                 || (x.Details != null && !x.Details.Any(d => d.Diagnosis.Contains("大致正常"))))).Count();
-            summary.Overall.Abnormal.Add(new KeyValuePair<int, double>(normalCount, 0));
+            summary.Overall.Abnormal.Add(new KeyValuePair<int, double>(abnormalCount, 0));
 
             //46~
-            normalCount = queryAll.Where(x => (x.Age >= ageLimit46 
+            abnormalCount = queryAll.Where(x => (x.Age >= ageLimit46 
                 || (x.DateOfBirth != null && (x.Year - x.DateOfBirth.Value.Year) >= ageLimit46))
                 && (x.Result.Trim() != String.Empty && !x.Result.Contains("大致正常") || (x.Details != null && !x.Details.Any(d => d.Diagnosis.Contains("大致正常"))))).Count();
-            summary.Overall.Abnormal.Add(new KeyValuePair<int, double>(normalCount, 0));
+            summary.Overall.Abnormal.Add(new KeyValuePair<int, double>(abnormalCount, 0));
 
            
             summary.Overall.ArchivesTotal = total;
@@ -179,7 +179,7 @@ namespace WebUI.Controllers
                 }
             );
 
-            normalCount = queryAll.Where(x => x.Result.Trim() != String.Empty && !x.Result.Contains("大致正常")
+            abnormalCount = queryAll.Where(x => x.Result.Trim() != String.Empty && !x.Result.Contains("大致正常")
                 || (x.Details != null && !x.Details.Any(d => d.Diagnosis.Contains("大致正常")))).Count();
 
 
@@ -187,7 +187,7 @@ namespace WebUI.Controllers
             var rates = new List<string>();
             foreach(var diseaseSample in summary.HighDiseases[0])
             {
-                rates.Add((normalCount == 0 ? 0 : double.Parse(diseaseSample) / normalCount * 100).ToString("F2"));
+                rates.Add((abnormalCount == 0 ? 0 : double.Parse(diseaseSample) / abnormalCount * 100).ToString("F2"));
             }
             summary.HighDiseases.Add(rates.ToArray());
 

@@ -55,7 +55,7 @@ namespace WebUI.Controllers
             ViewData["level"] = new SelectList(_peResultRepository.Items.Where(x => x.Level != null && x.Level.Trim() != string.Empty).Select(x=>x.Level.Trim()).Distinct().OrderBy(x => x).ToList());
             ViewData["sex"] = new SelectList(_peResultRepository.Items.Where(x => x.Sex != null && x.Sex.Trim() != string.Empty).Select(x => x.Sex.Trim()).Distinct().OrderBy(x => x).ToList());
 
-			ViewData["TotalPages"] = (int)Math.Ceiling((double)count / (double)_pageSize);
+			ViewData["TotalPages"] = (int)Math.Ceiling((double)count / _pageSize);
 
             ViewData["RouteValues"] = new RouteValueDictionary(new { year = year, org = org, level = level, name = name, sex = sex, ageFrom = ageFrom, ageTo = ageTo });
 
@@ -66,17 +66,17 @@ namespace WebUI.Controllers
         [Authorize(Roles = "Users")]
         public ActionResult My(int? page, string sortColumn, string sortDirection, int? year)
         {
-            int year2 = _peResultRepository.Items.Where(x => x.Year != null).Select(x => x.Year).Distinct().OrderByDescending(x => x).FirstOrDefault() ?? 0;
+            int latestYear = _peResultRepository.Items.Where(x => x.Year != null).Select(x => x.Year).Distinct().OrderByDescending(x => x).FirstOrDefault() ?? 0;
 
 			int count;
-            var peResults = SearchRecords(page, sortColumn, sortDirection, year ?? year2, null, null, null, null, null, null, null, out count);
+            var peResults = SearchRecords(page, sortColumn, sortDirection, year ?? latestYear, null, null, null, null, null, null, null, out count);
 
             ViewData["count"] = count;
 
             //last year on the top
             ViewData["year"] = new SelectList(_peResultRepository.Items.Where(x=>x.Year != null).Select(x => x.Year).Distinct().OrderByDescending(x => x).ToList());
 
-			ViewData["TotalPages"] = (int)Math.Ceiling((double)count / (double)_pageSize);
+			ViewData["TotalPages"] = (int)Math.Ceiling((double)count / _pageSize);
 
             ViewData["RouteValues"] = new RouteValueDictionary(new { year = year });
 
