@@ -15,10 +15,10 @@ namespace WebUI.Infrastructure
 
         public NinjectControllerFactory()
         {
-            kernel = new StandardKernel(new SportsStoreServices());
+            kernel = new StandardKernel(new PoliceHealthServices());
         }
 
-        private class SportsStoreServices : NinjectModule
+        private class PoliceHealthServices : NinjectModule
         {
             public override void Load()
             {
