@@ -61,7 +61,7 @@ namespace WebUI.Controllers
 
             if (!string.IsNullOrEmpty(sortColumn) && !string.IsNullOrEmpty(sortDirection))
             {
-                items = items.OrderBy(sortColumn, sortDirection).AsQueryable();
+                items = items.OrderBy(sortColumn, sortDirection);
             }
 
             count = items.Count();
@@ -70,7 +70,7 @@ namespace WebUI.Controllers
                 items = items.Skip(((int)page - 1) * _pageSize).Take(_pageSize);
             }
 
-            ViewData["TotalPages"] = (int)Math.Ceiling((double)count / (double)_pageSize);
+            ViewData["TotalPages"] = (int)Math.Ceiling((double)count / _pageSize);
 
             return View(items.ToList());
         }
@@ -82,7 +82,7 @@ namespace WebUI.Controllers
 
             int count;
             var items = SearchRecords(departmentId, keyword, page, sortColumn, sortDirection, authorities, out count);
-            ViewData["TotalPages"] = (int)Math.Ceiling((double)count / (double)_pageSize);
+            ViewData["TotalPages"] = (int)Math.Ceiling((double)count / _pageSize);
 
             ViewData["RouteValues"] = new System.Web.Routing.RouteValueDictionary(new { departmentId, keyword });
             ViewData["DepartmentId"] = new SelectList(GetDropDownList(_departmentsRepository.Departments.ToList(), authorities), "Id", "Name");
@@ -182,11 +182,11 @@ namespace WebUI.Controllers
                 recordId = record.Id;
             }
 
-            // 체험항목
+            // 体检项目
             var listItems = _itemsRepository.Items.ToList();
             foreach (var item in listItems)
             {
-                // 수치입력(텍스트필드), 옵션값 처리
+                // 数值输入(文本框)，处理选项值
                 if (item.ValueType != null && item.ValueType == 1)
                 {
                     if (string.IsNullOrEmpty(item.ValueFormat))
@@ -224,7 +224,7 @@ namespace WebUI.Controllers
                     }
                 }
 
-                // 선택입력(라디오버튼), 옵션값 처리
+                // 选择输入(单选按钮)，处理选项值
                 if (item.ValueType != null && item.ValueType == 2)
                 {
                     if (!item.Options.Any(o => Regex.IsMatch(o.Name, @"\{\d+\}", RegexOptions.IgnoreCase)))
@@ -303,7 +303,7 @@ namespace WebUI.Controllers
 
             if (!string.IsNullOrEmpty(sortColumn) && !string.IsNullOrEmpty(sortDirection))
             {
-                items = items.OrderBy(sortColumn, sortDirection).AsQueryable();
+                items = items.OrderBy(sortColumn, sortDirection);
             }
 
             count = items.Count();
