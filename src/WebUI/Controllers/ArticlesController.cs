@@ -138,7 +138,7 @@ namespace WebUI.Controllers
 
                 if (!string.IsNullOrEmpty(article.SubjectImage))
                 {
-                    string serverName = "http://" + HttpContext.Request.ServerVariables["SERVER_NAME"].ToString().ToLower();
+                    string serverName = "http://" + HttpContext.Request.ServerVariables["SERVER_NAME"].ToLower();
                     if (article.SubjectImage.Trim().ToLower().StartsWith(serverName))
                     {
                         article.SubjectImage = article.SubjectImage.Trim().Substring(article.SubjectImage.Trim().ToLower().IndexOf(serverName) + serverName.Length);
@@ -492,7 +492,7 @@ namespace WebUI.Controllers
             articles = articles.OrderByDescending(a => a.IsTopMost);
             if (!string.IsNullOrEmpty(sortColumn) && !string.IsNullOrEmpty(sortDirection))
             {
-                articles = articles.ThenBy(sortColumn, sortDirection).AsQueryable();
+                articles = articles.ThenBy(sortColumn, sortDirection);
             }
             articles = ((IOrderedQueryable<Article>)articles).ThenByDescending(a => a.PostTime);
             count = articles.Count();

@@ -19,9 +19,9 @@ namespace WebUI.Controllers
 		#endregion
 
 		#region Constructor
-		public QAController(DomainModel.Abstract.IQARepository qaRepository,
-			DomainModel.Abstract.IKeywordsRepository keywordsRepository,
-			DomainModel.Abstract.IRoleService role, DomainModel.Abstract.IUserProfilesRepository profileRepository)
+		public QAController(IQARepository qaRepository,
+			IKeywordsRepository keywordsRepository,
+			IRoleService role, IUserProfilesRepository profileRepository)
 		{
 			_qaRepository = qaRepository;
 			_keywordsRepository = keywordsRepository;
@@ -313,7 +313,7 @@ namespace WebUI.Controllers
 		{
 			ViewData["TodayCount"] = _qaRepository.Questions.Where(q => q.PostTime.Value.Year == DateTime.Now.Year && q.PostTime.Value.Month == DateTime.Now.Month && q.PostTime.Value.Day == DateTime.Now.Day).Count();
 			ViewData["TotalCount"] = _qaRepository.Questions.Count();
-			ViewData["ResolvedCount"] = _qaRepository.Questions.Where(q => q.Answers.Any(a => (int)a.State.Value == (int)AnswerState.Accepted)).Count();
+			ViewData["ResolvedCount"] = _qaRepository.Questions.Where(q => q.Answers.Any(a => a.State.Value == AnswerState.Accepted)).Count();
 
 			return PartialView();
 		}
